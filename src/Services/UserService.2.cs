@@ -1,6 +1,5 @@
 using QUARENEX.Business;
 using QUARENEX.Models;
-using QUARENEX.Util;
 using Pixio;
 using System;
 using System.Collections.Generic;

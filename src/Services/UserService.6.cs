@@ -559,7 +559,7 @@ namespace QUARENEX.Services
             while (UserData.NextEventReward != null && UserData.UserEventPoint >= UserData.NextEventReward.RequireEventPoint)
             {
                 levelList.Add(UserData.NextEventReward.Level);
-                EarnRewardGroup(UserData.NextEventReward.RewardGroup, addToSessionRewards: false);
+                EarnRewardGroup(UserData.NextEventReward.RewardGroup, addToRefund: false);
                 // This runs before the level counter moves, so CurrentEventRewardLevel + 1 is the
                 // level being collected here.
                 CheckUpdateEventLevelFinish(UserData.NextEventReward.EventId, UserData.CurrentEventRewardLevel + 1);

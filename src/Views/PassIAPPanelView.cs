@@ -4,6 +4,7 @@ using QUARENEX.Business;
 using System.Collections.Generic;
 using QUARENEX.Services;
 using UnityEngine.Purchasing;
+using Melsatra;
 
 namespace QUARENEX.Views
 {

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("QUARENEX")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+9876cf13e994ebf7d35396cdd82c552a2acc4cdc")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+fc2411ba97f7f3a097c7682acd3a2f7fe66a5be8")]
 [assembly: System.Reflection.AssemblyProductAttribute("QUARENEX")]
 [assembly: System.Reflection.AssemblyTitleAttribute("QUARENEX")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

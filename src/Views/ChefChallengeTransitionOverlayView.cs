@@ -1,0 +1,13 @@
+namespace QUARENEX.Views
+{
+	/// <summary>
+	/// The overlay shown on the way into the chef challenge.
+	/// </summary>
+	public class ChefChallengeTransitionOverlayView : BasePanelView
+	{
+		public void Init()
+		{
+			RefreshLanguage();
+		}
+	}
+}

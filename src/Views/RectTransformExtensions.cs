@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace QUARENEX.Views
+{
+	public static class RectTransformExtensions
+	{
+		public static void SetSize(this RectTransform rectTransform, Vector2 size)
+		{
+			rectTransform.sizeDelta = size;
+		}
+	}
+}

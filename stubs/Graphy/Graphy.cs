@@ -1,0 +1,4 @@
+// Stand-in for Graphy (Tayx.Graphy): only the namespace, which the views import.
+namespace Tayx.Graphy
+{
+}

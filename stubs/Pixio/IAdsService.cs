@@ -1,0 +1,11 @@
+// Stand-in for Pixio's ad service interface (implemented by StandInAdsService in stubs/Ads).
+using System;
+
+namespace Pixio.AdsService
+{
+	public interface IAdsService
+	{
+		bool HasAds(string zoneKey);
+		void PlayAd(string zoneKey, Action<bool> callback);
+	}
+}

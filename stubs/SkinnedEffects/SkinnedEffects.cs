@@ -1,0 +1,4 @@
+// Stand-in for SkinnedEffects: only the namespace, which the views import.
+namespace SkinnedEffects
+{
+}
