@@ -23,7 +23,11 @@ namespace QUARENEX
 		UserService _userService;
 		ProjectSQLiteDatabaseService _databaseService;
 		DateTime _sessionStartTime;
-		bool _gameStarted;
+
+		/// <summary>
+		/// True once the save is loaded and initialised and the game advances every frame.
+		/// </summary>
+		public bool Started { get; private set; }
 
 		void Awake()
 		{
@@ -89,12 +93,12 @@ namespace QUARENEX
 			GameTime.CurrentGameTime = _userService.UserData.GameTime;
 			_userService.ResumeUpdateGameTime(_userService.UserData.SignOutTime, _sessionStartTime, false);
 			_userService.CommitUnitOfWork();
-			_gameStarted = true;
+			Started = true;
 		}
 
 		void Update()
 		{
-			if (!_gameStarted)
+			if (!Started)
 				return;
 
 			GameTime.CurrentGameTime += Time.deltaTime;
@@ -104,7 +108,7 @@ namespace QUARENEX
 
 		void OnApplicationPause(bool paused)
 		{
-			if (!_gameStarted)
+			if (!Started)
 				return;
 
 			if (paused)
@@ -122,7 +126,7 @@ namespace QUARENEX
 
 		void OnApplicationQuit()
 		{
-			if (_gameStarted)
+			if (Started)
 				SaveSignOutTime();
 		}
 
@@ -138,7 +142,7 @@ namespace QUARENEX
 		/// </summary>
 		public void ResetGame()
 		{
-			_gameStarted = false;
+			Started = false;
 			_databaseService.Delete();
 			PlayerPrefs.DeleteAll();
 			PlayerPrefs.Save();
