@@ -88,6 +88,7 @@ namespace QUARENEX
 			_userService.InitLanguage();
 			_userService.InitUpdateConstraints();
 			_userService.UpdateServerEvent();
+			_userService.UpdateHasServerMail(false, true);
 
 			_sessionStartTime = DateTime.Now;
 			GameTime.CurrentGameTime = _userService.UserData.GameTime;

@@ -121,21 +121,13 @@ namespace QUARENEX.Managers
 		}
 
 		/// <summary>
-		/// Fills the first level stars. With updateLevelStarListImages the stars keep their shown
-		/// state and change sprite (filled or empty); without it, only the first level stars show.
+		/// Shows the first level stars filled and the rest empty.
 		/// </summary>
-		public void UpdateStarList(int level, List<Image> starList, bool updateLevelStarListImages = false)
+		public void UpdateStarList(int level, List<Image> starList, bool updateLevelStarListImages)
 		{
 			for (var i = 0; i < starList.Count; i++)
 			{
-				if (updateLevelStarListImages)
-				{
-					starList[i].sprite = UIAtlas.GetSprite(i < level ? "icon_star" : "icon_star_empty");
-				}
-				else
-				{
-					starList[i].gameObject.SetActive(i < level);
-				}
+				starList[i].sprite = UIAtlas.GetSprite(i < level ? "icon_star" : "icon_star_empty");
 			}
 		}
 
