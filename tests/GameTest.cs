@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Facebook.Unity;
+using GooglePlayGames;
 using Melsatra;
 using QUARENEX.Example;
 using QUARENEX.Services;
@@ -45,6 +47,10 @@ namespace QUARENEX.Tests
 			SC.Resolve<ProjectSQLiteDatabaseService>().Connection.Close();
 			EngineLoop.DestroyAll();
 			StandInStore.AnswerPaid = false;
+			PlayGamesPlatform.AnswerSignedIn = false;
+			PlayGamesPlatform.Instance.localUser.authenticated = false;
+			FB.AnswerLoggedIn = false;
+			FB.LogOut();
 			Environment.SetEnvironmentVariable("QUARENEX_SERVER_EVENT", null);
 			Environment.SetEnvironmentVariable("QUARENEX_SERVER_MAIL", null);
 			Directory.Delete(_dataPath, true);

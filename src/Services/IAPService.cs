@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using QUARENEX.Business;
@@ -49,14 +50,14 @@ namespace QUARENEX.Services
 		}
 
 		/// <summary>
-		/// The active starter pack's product goes through PurchaseUserStarterPack, which also ends
-		/// the offer. Any other product counts the purchase and earns its reward group; items the
-		/// player already owns are added to the refund list. The grant is committed at once.
+		/// A starter pack's product goes through PurchaseUserStarterPack, which grants it only once
+		/// and ends the offer. Any other product counts the purchase and earns its reward group;
+		/// items the player already owns are added to the refund list. The grant is committed at
+		/// once.
 		/// </summary>
 		void GrantStoreProduct(StoreProduct storeProduct)
 		{
-			var userStarterPack = UserService.UserStarterPack;
-			if (userStarterPack != null && userStarterPack.StoreProduct != null && userStarterPack.StoreProduct.StoreProductId == storeProduct.StoreProductId)
+			if (UserService.StarterPackConfigDict.Values.Any(x => x.StoreProductId == storeProduct.StoreProductId))
 			{
 				UserService.PurchaseUserStarterPack(storeProduct);
 			}

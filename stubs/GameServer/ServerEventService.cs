@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Melsatra.EventService;
+using UnityEngine;
 
 namespace QUARENEX.Services
 {
@@ -15,6 +16,8 @@ namespace QUARENEX.Services
 
 		ServerEventInfo _eventInfo;
 		DateTime _eventEndTime;
+		readonly DateTime _startTime = DateTime.UtcNow;
+		readonly float _startRealtime = Time.realtimeSinceStartup;
 
 		/// <summary>
 		/// Reads the setting once; the event's duration counts from here.
@@ -43,9 +46,12 @@ namespace QUARENEX.Services
 			callback(eventList);
 		}
 
+		/// <summary>
+		/// The clock when this service started, moved on by the engine's frames.
+		/// </summary>
 		public DateTime GetCurrentServerTime()
 		{
-			return DateTime.UtcNow;
+			return _startTime.AddSeconds(Time.realtimeSinceStartup - _startRealtime);
 		}
 
 		/// <summary>

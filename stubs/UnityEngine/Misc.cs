@@ -206,6 +206,11 @@ namespace UnityEngine
 		internal static double s_realtime;
 
 		public static float deltaTime { get; internal set; }
+
+		public static float realtimeSinceStartup
+		{
+			get { return (float)s_realtime; }
+		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
