@@ -289,14 +289,14 @@ namespace QUARENEX.Services
                     {
                         // Remaining time is never set below 1 here, so RefreshShop runs from the
                         // countdown tick, not from this event.
-                        if (UserData.ShopBuyRefreshRemainTime - (int) amount <= 0)
+                        if ((int) (UserData.ShopBuyRefreshRemainTime * (1 - amount)) <= 0)
                         {
                             UserData.ShopBuyRefreshRemainTime = 1;
                         }
                         else
                         {
                             UserData.ShopBuyRefreshRemainTime =
-                                UserData.ShopBuyRefreshRemainTime - (int) amount;
+                                (int) (UserData.ShopBuyRefreshRemainTime * (1 - amount));
                         }
 
                         UserDataDao.Save(UserData);
