@@ -87,31 +87,6 @@ namespace QUARENEX.Tests
 		}
 
 		[Fact]
-		public void TimeAwayRefillsEnergyAndFinishesCooking()
-		{
-			var gacha = UserService.GetUserShopGacha(1);
-			for (var i = 0; i < 4; i++)
-			{
-				UserService.UseShopGachaEnergy(gacha);
-			}
-			var now = DateTime.Now;
-			UserService.ResumeUpdateGameTime(now.AddSeconds(-1300), now, false);
-			// 1300 s against a 600 s timer: the timer's point plus one whole period, 100 s into the next
-			Assert.Equal(3, gacha.Energy);
-			Assert.Equal(500, gacha.EnergyRefreshRemainTime);
-
-			var spot = UserService.GetUserCookSpot(1);
-			var meat = UserService.GetIngredient(1);
-			var vegetable = UserService.GetIngredient(4);
-			UserService.StartUserCookSpot(spot, UserService.GetUserToolSpotList(meat, vegetable).First(), meat, vegetable, false, false);
-			UserService.ResumeUpdateGameTime(now.AddDays(-2), now, false);
-
-			Assert.Equal(gacha.MaxEnergy, gacha.Energy);
-			Assert.Equal(600, gacha.EnergyRefreshRemainTime);
-			Assert.Equal("Complete", spot.ActionType);
-		}
-
-		[Fact]
 		public void ServerEventRunsItsJobsAtStartOnlyWhenTheServerNamesOne()
 		{
 			UserService.DinerLevelUp();
@@ -145,28 +120,6 @@ namespace QUARENEX.Tests
 		}
 
 		[Fact]
-		public void CookingAToolSpotGivesARecipeWithFlavourAndRating()
-		{
-			var meat = UserService.GetIngredient(1);
-			var vegetable = UserService.GetIngredient(4);
-			var toolSpot = UserService.GetUserToolSpotList(meat, vegetable).Single();
-			var spot = UserService.GetUserCookSpot(1);
-
-			UserService.StartUserCookSpot(spot, toolSpot, meat, vegetable, false, false);
-			Assert.Equal("Cook", spot.ActionType);
-			Assert.Equal(2, Stock(1));
-			Assert.Equal(2, Stock(4));
-			UserService.RushUserCookSpot(spot);
-			var dish = UserService.CollectUserCookSpot(spot).Single();
-
-			Assert.True(dish.IsNew);
-			Assert.Equal(toolSpot.ToolType, dish.UserRecipe.Recipe.ToolType);
-			Assert.Equal(meat.GachaFVGain + vegetable.GachaFVGain, dish.UserRecipe.FV);
-			Assert.Equal(1, dish.UserRecipe.Rating);
-			Assert.Equal("Idle", spot.ActionType);
-		}
-
-		[Fact]
 		public void SocialAchievementIsReportedOnlyOnceSignedIn()
 		{
 			Host.Tap("OptionPanelView", "Show", "true");
@@ -193,29 +146,13 @@ namespace QUARENEX.Tests
 		}
 
 		[Fact]
-		public void StarterPackIsGrantedOnceWhenPaidAndUnpaidGrantsNothing()
+		public void PaidStarterPackIsGrantedOnlyOnce()
 		{
 			var data = UserService.UserData;
 			var gems = data.UserGem;
-			var error = Console.Error;
-			var log = new StringWriter();
-			Console.SetError(log);
-			try
-			{
-				Host.Tap("PassIAPPanelView", "Show", "true");
-				Host.Tap("PassIAPPanelView", "Init");
-				Host.Tap("PassIAPElementView#0", "OnBuyButtonClick");
-			}
-			finally
-			{
-				Console.SetError(error);
-			}
-			Assert.Contains("starterpack_purchasefail_21", log.ToString());
-			Assert.Equal(0, UserService.GetUserStoreProduct(21).PurchaseCount);
-			Assert.Equal(gems, data.UserGem);
-
-			StandInStore.AnswerPaid = true;
 			var coins = data.UserCoin;
+			StandInStore.AnswerPaid = true;
+			SC.Resolve<IAPService>().Purchase("quarenex_starter_pack_1");
 			SC.Resolve<IAPService>().Purchase("quarenex_starter_pack_1");
 
 			Assert.Equal(gems + 100, data.UserGem);

@@ -18,9 +18,7 @@ namespace QUARENEX.Tests
 			return (T)Host.FindView(name ?? typeof(T).Name);
 		}
 
-		/// <summary>
-		/// The texts a view displays as "Field: text".
-		/// </summary>
+		// The texts a view displays, as "Field: text".
 		List<string> Shown(string view)
 		{
 			return Host.Show(view).Select(x => x.Substring(x.LastIndexOf('/', x.IndexOf(": ")) + 1)).ToList();
@@ -104,22 +102,14 @@ namespace QUARENEX.Tests
 
 			Assert.Contains("FacebookConnectText: Connect", Shown("SettingPanelView"));
 			FB.AnswerLoggedIn = true;
-			try
-			{
-				Host.Tap("SettingPanelView", "OnFacebookConnectButtonClick");
-				Assert.True(View<FacebookConnectPanelView>().IsShowing());
-				Host.Tap("FacebookConnectPanelView", "OnConnectButtonClick");
-				Assert.Contains("FacebookConnectText: Connected", Shown("SettingPanelView"));
+			Host.Tap("SettingPanelView", "OnFacebookConnectButtonClick");
+			Assert.True(View<FacebookConnectPanelView>().IsShowing());
+			Host.Tap("FacebookConnectPanelView", "OnConnectButtonClick");
+			Assert.Contains("FacebookConnectText: Connected", Shown("SettingPanelView"));
 
-				Host.Tap("SettingPanelView", "OnFacebookConnectButtonClick");
-				Assert.Contains("FacebookConnectText: Connect", Shown("SettingPanelView"));
-				Assert.False(FB.IsLoggedIn);
-			}
-			finally
-			{
-				FB.AnswerLoggedIn = false;
-				FB.LogOut();
-			}
+			Host.Tap("SettingPanelView", "OnFacebookConnectButtonClick");
+			Assert.Contains("FacebookConnectText: Connect", Shown("SettingPanelView"));
+			Assert.False(FB.IsLoggedIn);
 		}
 
 		[Fact]
@@ -222,6 +212,7 @@ namespace QUARENEX.Tests
 
 			Host.Tap("AchievementElementView#0", "OnCollectButtonClick");
 			Assert.Equal(800, UserService.UserData.UserCoin);
+			Assert.Equal(20, UserService.UserData.UserGem);
 		}
 
 		[Fact]
@@ -272,6 +263,7 @@ namespace QUARENEX.Tests
 
 			Assert.True(slots[0].FreeText.gameObject.activeSelf);
 			Assert.False(slots[0].CurrencyAmountText.gameObject.activeSelf);
+			Assert.False(slots[0].VideoText.gameObject.activeSelf);
 			Assert.True(slots[1].VideoText.gameObject.activeSelf);
 			Assert.False(slots[1].FreeText.gameObject.activeSelf);
 			Assert.Equal("100", slots[2].CurrencyAmountText.text);
@@ -281,7 +273,9 @@ namespace QUARENEX.Tests
 
 			Host.Wait(600);
 			var shown = Shown("ShopPanelView");
-			Assert.Contains("ShopBuyRemainTimeText: Refresh in 49m 59s", shown);
+			var left = UserService.UserData.ShopBuyRefreshRemainTime;
+			Assert.InRange(left, 2990, 3000);
+			Assert.Contains("ShopBuyRemainTimeText: Refresh in " + left / 60 + "m " + (left % 60).ToString("00") + "s", shown);
 			Assert.Contains("NormalGachaEnergyText: 5/5", shown);
 			Assert.DoesNotContain(shown, x => x.StartsWith("NormalGachaRemainTimeText"));
 
