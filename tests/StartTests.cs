@@ -1,4 +1,5 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace QUARENEX.Tests
@@ -24,6 +25,18 @@ namespace QUARENEX.Tests
 			Assert.Equal(quantity + 2, UserService.UserIngredientList.First(x => x.IngredientId == ingredient.IngredientId).Quantity);
 			Assert.True(UserService.IsTutorialFinished("IntroDialog2"));
 			Assert.True(UserService.IsTutorialStarted("BubbleCookArrow"));
+		}
+
+		[Fact]
+		public void ResumingAfterAPauseCatchesUpTheTimeAway()
+		{
+			var userShopGacha = UserService.GetUserShopGacha(1);
+			UserService.UseShopGachaEnergy(userShopGacha);
+			EngineLoop.Pause(true);
+			UserService.UserData.SignOutTime = UserService.UserData.SignOutTime.AddSeconds(-700);
+			EngineLoop.Pause(false);
+
+			Assert.Equal(userShopGacha.MaxEnergy, userShopGacha.Energy);
 		}
 	}
 }
