@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -135,8 +134,6 @@ namespace UnityEngine
 							copy.Add(Remap(item, map));
 						field.SetValue(target, copy);
 					}
-					else if (value is UnityEvent)
-						field.SetValue(target, ((UnityEvent)value).CloneRemapped(x => Remap(x, map)));
 				}
 			}
 		}

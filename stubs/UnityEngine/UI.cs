@@ -1,7 +1,6 @@
 // Stand-in for the game engine (UnityEngine.UI and friends): UI components as plain data, nothing is drawn.
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -25,41 +24,6 @@ namespace UnityEngine.U2D
 		public Sprite GetSprite(string name)
 		{
 			return new Sprite { name = name };
-		}
-	}
-}
-
-namespace UnityEngine.Events
-{
-	public delegate void UnityAction();
-
-	public class UnityEvent
-	{
-		private readonly List<UnityAction> _listeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call)
-		{
-			_listeners.Add(call);
-		}
-
-		public void Invoke()
-		{
-			foreach (var listener in _listeners.ToArray())
-				listener();
-		}
-
-		/// <summary>
-		/// For Instantiate: a copy whose listeners call the clones of their targets.
-		/// </summary>
-		internal UnityEvent CloneRemapped(Func<object, object> remap)
-		{
-			var copy = new UnityEvent();
-			foreach (var listener in _listeners)
-			{
-				var target = remap(listener.Target);
-				copy._listeners.Add(target == listener.Target ? listener : (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, listener.Method));
-			}
-			return copy;
 		}
 	}
 }
@@ -89,13 +53,8 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>
-	/// The host taps a button by invoking onClick; the engine only delivers taps to a button that
-	/// is active in the hierarchy and enabled.
-	/// </summary>
 	public class Button : MonoBehaviour
 	{
-		public UnityEvent onClick = new UnityEvent();
 	}
 
 	public class ScrollRect : MonoBehaviour
