@@ -8,12 +8,10 @@ namespace QUARENEX.Views
 	/// </summary>
 	public class CloudActionPanelView : BasePanelView
 	{
-		public bool IsLoad { get; private set; }
 		private Action _callback;
 
 		public void Init(bool isLoad, Action callback)
 		{
-			IsLoad = isLoad;
 			_callback = callback;
 			RefreshLanguage();
 		}
