@@ -85,6 +85,8 @@ namespace QUARENEX
 			_userService.InitUserEventChallengeRecipe();
 
 			_userService.CheckFirstLaunch();
+			SoundManager.MusicVolume = PlayerPrefs.GetFloat("music_volume");
+			SoundManager.SoundVolume = PlayerPrefs.GetFloat("sound_volume");
 			_userService.InitLanguage();
 			_userService.InitUpdateConstraints();
 			_userService.UpdateServerEvent();

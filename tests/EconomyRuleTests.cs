@@ -8,10 +8,10 @@ namespace QUARENEX.Tests
 {
 	public class EconomyRuleTests : GameTest
 	{
-		UserCookSpot Cook(int spot, int ingredient1 = 1, int ingredient2 = 4)
+		UserCookSpot Cook(int spot, int ingredient1 = 1, int ingredient2 = 4, string toolType = "Pan")
 		{
 			var userCookSpot = UserService.GetUserCookSpot(spot);
-			UserService.StartUserCookSpot(userCookSpot, UserService.GetUserToolSpot("Pan"), UserService.GetIngredient(ingredient1), UserService.GetIngredient(ingredient2), false, false);
+			UserService.StartUserCookSpot(userCookSpot, UserService.GetUserToolSpot(toolType), UserService.GetIngredient(ingredient1), UserService.GetIngredient(ingredient2), false, false);
 			return userCookSpot;
 		}
 
@@ -362,6 +362,13 @@ namespace QUARENEX.Tests
 			Assert.Equal(2, potSpot.ToolId);
 			Assert.False(pot.IsNew);
 
+			// below InitUniqueRecipeCount the new recipe is still one of the cooking tool's
+			UserService.DinerLevelUp();
+			UserService.TriggerEventUpgradeRecipe(UserService.GetUserRecipe(5), 0);
+			var potCook = Cook(2, toolType: "Pot");
+			UserService.RushUserCookSpot(potCook);
+			Assert.Equal(5, Assert.Single(UserService.CollectUserCookSpot(potCook)).UserRecipe.RecipeId);
+
 			var cookSpot = Cook(1);
 			Assert.Equal(25, cookSpot.RemainTime);
 			UserService.UpdateUserToolSpot(panSpot);
@@ -401,6 +408,12 @@ namespace QUARENEX.Tests
 			Assert.All(unlocked, x => Assert.False(x.Purchased));
 			Assert.All(unlocked, x => Assert.Equal(x.Slot, x.ShopBuyConfig.Slot));
 			Assert.All(UserService.UserShopSlotList.Where(x => !x.IsUnlocked), x => Assert.Null(x.ShopBuyConfig));
+
+			// a refresh during play restarts the countdown at the skill-reduced time
+			UserService.UpgradePlayerSkill(UserService.GetUserPlayerSkill(3));
+			data.ShopBuyRefreshRemainTime = 1;
+			UserService.UpdateGameProgress(5f);
+			Assert.Equal(3240, data.ShopBuyRefreshRemainTime);
 		}
 
 		[Fact]

@@ -42,12 +42,16 @@ namespace QUARENEX.Tests
 			var tiles = Enumerable.Range(0, 25).Select(i => (ShopGachaTileView)Host.FindView("ShopGachaTileView#" + i)).ToList();
 			var found = tiles.First(x => x.Ingredient != null);
 			var missed = tiles.First(x => x.Ingredient != null && x.Ingredient != found.Ingredient);
+			var coin = tiles.First(x => x.BonusCoin > 0);
+			Host.Tap("ShopGachaTileView#" + tiles.IndexOf(coin), "OnItemButtonClick");
+			Assert.Equal("SFX_card_select", Host.Root.SoundManager.LastSound);
 			var flips = tiles.Where(x => x.Ingredient == found.Ingredient).Append(missed)
 				.Concat(tiles.Where(x => x.Ingredient == null && x.BonusItem == null && x.BonusCoin == 0));
 			foreach (var tile in flips.TakeWhile(x => panel.AttemptCountText.text != "0"))
 			{
 				Host.Tap("ShopGachaTileView#" + tiles.IndexOf(tile), "OnItemButtonClick");
 			}
+			Assert.Equal("SFX_card_incorrect", Host.Root.SoundManager.LastSound);
 			Host.Wait(2);
 
 			Assert.Equal(energy - 1, gacha.Energy);
@@ -56,7 +60,8 @@ namespace QUARENEX.Tests
 			Assert.Equal(stock[missed.Ingredient.IngredientId], Stock(missed.Ingredient.IngredientId));
 			Assert.True(panel.ResultContainer.activeSelf);
 			Assert.True(Shows("ShopGachaPanelView", "ResultViewList0/RewardAmountText: x" + found.IngredientQuantity));
-			Assert.DoesNotContain(Host.Show("ShopGachaPanelView"), x => x.Contains("ResultViewList1"));
+			Assert.True(Shows("ShopGachaPanelView", "ResultViewList1/RewardAmountText: " + coin.BonusCoin));
+			Assert.DoesNotContain(Host.Show("ShopGachaPanelView"), x => x.Contains("ResultViewList2"));
 		}
 
 		[Fact]

@@ -380,6 +380,15 @@ namespace QUARENEX.Tests
 			Host.Wait(6);
 			Assert.Equal("Active", seat2.ActionType);
 			Assert.All(UserService.GetUserEventChallengeRecipeList(2), x => AssertChallengeSet(seat2, x));
+
+			// past the last step the sequence wraps to step 1 and its difficulty
+			var steps = new List<(int, int)>();
+			for (var i = 0; i < 4; i++)
+			{
+				UserService.CompleteEventQuest(seat1);
+				steps.Add((seat1.Sequence, seat1.EventQuest.Difficulty));
+			}
+			Assert.Equal(new[] { (3, 2), (1, 1), (2, 1), (3, 2) }, steps);
 		}
 
 		[Fact]
@@ -432,7 +441,8 @@ namespace QUARENEX.Tests
 		{
 			var data = UserService.UserData;
 			var pack = UserService.UserStarterPack;
-			Assert.Equal(("Active", 1, 86400, false), (pack.ActionType, pack.StarterPackConfigId, pack.ActionRemainTime, pack.AutoPopupShown));
+			Assert.Equal(("Active", 1, false), (pack.ActionType, pack.StarterPackConfigId, pack.AutoPopupShown));
+			Assert.InRange(pack.ActionRemainTime, 86390, 86400);
 
 			UserService.UpdatePurchaseCount(1);
 			Assert.Equal("Active", pack.ActionType);

@@ -44,6 +44,7 @@ namespace QUARENEX.Tests
 		[Fact]
 		public void MusicAndSoundToggleTheirTextsAndMusicStaysOffAfterRestart()
 		{
+			Assert.Equal((1f, 1f), (View<SoundManager>().MusicVolume, View<SoundManager>().SoundVolume));
 			OpenSettings();
 			Assert.Contains("MusicText: Music: On", Shown("SettingPanelView"));
 
@@ -58,6 +59,7 @@ namespace QUARENEX.Tests
 
 			Host.Tap("SettingPanelView", "OnSoundButtonClick");
 			Restart();
+			Assert.Equal((0f, 1f), (View<SoundManager>().MusicVolume, View<SoundManager>().SoundVolume));
 			OpenSettings();
 
 			Assert.Contains("MusicText: Music: Off", Shown("SettingPanelView"));
@@ -251,6 +253,8 @@ namespace QUARENEX.Tests
 			Assert.Equal((Color)new Color32(193, 193, 243, 255), background.Background.color);
 			Assert.Equal((Color)new Color32(213, 202, 255, 255), background.Foreground.color);
 			Assert.Equal(0, background.Canvas.sortingOrder);
+			Host.Tap("AchievementPanelView", "OnCloseButtonClick");
+			Assert.False(background.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -418,7 +422,7 @@ namespace QUARENEX.Tests
 		}
 
 		[Fact]
-		public void PaidPassPackIsGrantedOnce()
+		public void PaidPassPackIsGranted()
 		{
 			StandInStore.AnswerPaid = true;
 			Open("PassIAPPanelView");

@@ -294,7 +294,7 @@ namespace QUARENEX.Services
             // Advancing the sequence is saved even when no quest is found, so the next call moves
             // on to the following sequence step rather than retrying the same one.
             userEventSeat.Sequence++;
-            var eventSequence = GetEventSequence(userEventSeat.Seat, userEventSeat.Sequence);
+            var eventSequence = EventSequenceList.FirstOrDefault(x => x.Seat == userEventSeat.Seat && x.Sequence == userEventSeat.Sequence);
             // Wrap to step 1 when the sequence runs past the configured steps. Example: with steps
             // 1..3, a seat at 3 advances to 4, finds nothing and restarts at 1.
             if (eventSequence == null)

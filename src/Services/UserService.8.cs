@@ -234,12 +234,11 @@ namespace QUARENEX.Services
 				int uniqueRecipeCount = UserRecipeDict.Values.Count(x => x.IsUnlocked);
 				int initUniqueRecipeCount = (int)GetGeneralConfig("InitUniqueRecipeCount");
 				// Until the player owns InitUniqueRecipeCount unlocked recipes, the draw prefers
-				// an unlocked-never recipe of the same ingredient group; this branch does not
-				// filter by tool type, unlike the pool draw below.
+				// an unlocked-never recipe of the same ingredient group and tool type.
 				if (uniqueRecipeCount < initUniqueRecipeCount)
 				{
 					Debug.Log("unique recipe count: " + uniqueRecipeCount + "/" + initUniqueRecipeCount);
-					userRecipe = UserRecipeDict.Values.Where(x => !x.IsUnlocked && x.Recipe.IngredientGroup == ingredientGroup && x.Recipe.UnlockDinerLevel <= UserData.DinerLevel && x.Recipe.EventId == 0)
+					userRecipe = UserRecipeDict.Values.Where(x => !x.IsUnlocked && x.Recipe.IngredientGroup == ingredientGroup && x.Recipe.ToolType == userTool.Tool.ToolType && x.Recipe.UnlockDinerLevel <= UserData.DinerLevel && x.Recipe.EventId == 0)
 						.OrderBy(x => SecureRandom.value).FirstOrDefault() ?? null;
 				}
 				if (userRecipe == null)

@@ -488,9 +488,7 @@ namespace QUARENEX.Services
 			{
 				UpdateAllUserShopSlot(true);
 				UserData.ShowShopRefreshed = true;
-				// The stored timer uses the raw config value. GetShopBuyRefreshTime applies the
-				// skill reduction to it.
-				UserData.ShopBuyRefreshRemainTime = (int)GetGeneralConfig("ShopBuyRefreshTime");
+				UserData.ShopBuyRefreshRemainTime = GetShopBuyRefreshTime();
 				UserDataDao.Save(UserData);
 			}
 		}

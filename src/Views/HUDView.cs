@@ -19,6 +19,8 @@ namespace QUARENEX.Views
 		public void ToggleMenu(string menuType, bool showHUD)
 		{
 			CurrentMenu = menuType;
+			if (menuType == "Kitchen")
+				ViewManager.HideAnimatedBackground();
 			gameObject.SetActive(showHUD);
 		}
 

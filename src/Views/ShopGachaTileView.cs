@@ -100,9 +100,7 @@ namespace QUARENEX.Views
             // Shown stops a second flip of the same card. The panel must still have attempts left
             // before the flip starts.
             if (!Shown && _parent.HasAttemptCountAndItem()) {
-                // The sound only checks the ingredient and the bonus item, so a card that holds
-                // nothing but bonus coins plays the incorrect sound.
-                if (Ingredient == null && BonusItem == null) {
+                if (Ingredient == null && BonusItem == null && BonusCoin <= 0) {
                     SoundManager.Play("SFX_card_incorrect");
                 } else {
                     SoundManager.Play("SFX_card_select");
