@@ -368,6 +368,12 @@ namespace QUARENEX.Tests
 			var potCook = Cook(2, toolType: "Pot");
 			UserService.RushUserCookSpot(potCook);
 			Assert.Equal(5, Assert.Single(UserService.CollectUserCookSpot(potCook)).UserRecipe.RecipeId);
+			// a pair that no Pot recipe of this level takes makes no dish and frees the spot
+			UserService.EarnIngredient(7, 1);
+			var noRecipe = Cook(2, 4, 7, "Pot");
+			UserService.RushUserCookSpot(noRecipe);
+			Assert.Empty(UserService.CollectUserCookSpot(noRecipe));
+			Assert.Equal("Idle", noRecipe.ActionType);
 
 			var cookSpot = Cook(1);
 			Assert.Equal(25, cookSpot.RemainTime);

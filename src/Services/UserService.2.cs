@@ -415,7 +415,7 @@ namespace QUARENEX.Services
 				// Each tool type needs at least one EventDish row, or First() throws. Only the
 				// earliest quest by UnlockDinerLevel is checked.
 				EventChallengeRecipe eventChallengeRecipe = EventChallengeRecipeList.Where(x => x.ChefChallengeType == "EventDish" && x.ToolType == toolType).OrderBy(x => GetEventQuest(x.EventQuestId).UnlockDinerLevel).First();
-				if (!RecipeDict.Values.Any(x => x.EventId > 0 && GetEventQuest(eventChallengeRecipe.EventQuestId).UnlockDinerLevel >= x.UnlockDinerLevel))
+				if (!RecipeDict.Values.Any(x => x.EventId > 0 && x.ToolType == toolType && GetEventQuest(eventChallengeRecipe.EventQuestId).UnlockDinerLevel >= x.UnlockDinerLevel))
 				{
 					Debug.LogWarning("EventQuestId " + eventChallengeRecipe.EventQuestId + " Slot " + eventChallengeRecipe.Slot + " ToolType " + toolType + " no EventDish");
 				}

@@ -161,7 +161,7 @@ namespace QUARENEX.Services
 				case "Dish": //optional reference id and tool type
 					{
 						//validate parent ref
-						if (chefChallengeRecipe.ToolType != string.Empty) {
+						if (!string.IsNullOrEmpty(chefChallengeRecipe.ToolType)) {
 							var tool = GetTool (chefChallengeRecipe.ToolType,0);
 							if (tool == null || tool.UnlockDinerLevel > chefChallengeRecipe.DinerLevel)
 								Debug.LogWarning ("ChefChallengeRecipe DinerLevel " + chefChallengeRecipe.DinerLevel + " slot " + chefChallengeRecipe.Slot + " wrong tool level");

@@ -408,7 +408,7 @@ namespace QUARENEX.Services
         {
             // A non-empty tool type limits picks to recipes of that tool. Every branch returns
             // null when nothing is unlocked for the event.
-            if (toolType != string.Empty) {
+            if (!string.IsNullOrEmpty(toolType)) {
                 return EventRecipePoolList.Where(x => x.EventId == eventId && x.UnlockDinerLevel <= UserData.DinerLevel && GetRecipe(x.RecipeId).ToolType == toolType)
                     .OrderBy(x => SecureRandom.value)
                     .FirstOrDefault();

@@ -451,9 +451,9 @@ namespace QUARENEX.Services
                                 // Keeps an already-rolled dish across refreshes, so the target
                                 // doesn't change under the player.
                                 if (x.Recipe != null && updateEventQuestId == 0) break;
-                                // An empty ToolType means any dish of the current event that is
+                                // An empty or null ToolType means any dish of the current event that is
                                 // unlocked at the player's diner level.
-                                if (x.EventChallengeRecipe.ToolType != string.Empty)
+                                if (!string.IsNullOrEmpty(x.EventChallengeRecipe.ToolType))
                                 {
                                     x.Recipe = RecipeDict.Values.Where(y => y.EventId == UserData.ServerEventId && y.UnlockDinerLevel <= UserData.DinerLevel && y.ToolType == x.EventChallengeRecipe.ToolType).OrderBy(y => Melsatra.SecureRandom.value).FirstOrDefault();
                                 } else

@@ -257,6 +257,7 @@ namespace QUARENEX.Services
 				if (userRecipe == null)
 				{
 					Debug.LogWarning(string.Format("no recipe found with ingredient group {0} rarity {1} tool {2} diner level {3} with available RecipePoolGachaCount", ingredientGroup, 1, userTool.Tool.ToolId, UserData.DinerLevel));
+					continue;
 				}
 				// Sets both the lifetime count and the pool count; the pool count is what later
 				// filters a recipe out of the random draw until the pool is reset.

@@ -65,6 +65,12 @@ namespace QUARENEX.Views
 				}
 			}
 
+			// Rows go back to Order first, so a row collected since the last open leaves the top.
+			foreach (var x in _elementList.OrderBy(x => x.UserAchievement.Achievement.Order))
+			{
+				x.GetComponent<RectTransform>().SetAsLastSibling();
+			}
+
 			// Each collectable row moves to the top in descending Order, which leaves them in
 			// ascending Order. For orders 3 and 1, row 3 moves first and row 1 then goes above it.
 			foreach (var x in _elementList.OrderByDescending(x => x.UserAchievement.Achievement.Order))

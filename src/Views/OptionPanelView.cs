@@ -468,8 +468,7 @@ namespace QUARENEX.Views
             if (userData.DinerLevel <= 4)
             {
                 // Only non-event recipes at or below the new level. A recipe with Rating 0 is
-                // raised to 1 and gets matching FV and rating records. Recipes already rated are
-                // unlocked, but this loop does not save them.
+                // raised to 1 and gets matching FV and rating records. Every unlock is saved.
                 foreach (var userRecipe in UserService.UserRecipeDict.Values.Where(x => x.Recipe.UnlockDinerLevel <= userData.DinerLevel && x.IsUnlocked == false && x.Recipe.EventId == 0))
                 {
                     userRecipe.ShowHint = true;
@@ -480,8 +479,8 @@ namespace QUARENEX.Views
                         userRecipe.FV = UserService.GetRecipeRating(userRecipe.Rating).RequireFV;
                         userRecipe.CurrentRecipeRating = UserService.GetRecipeRating(userRecipe.Rating);
                         userRecipe.NextRecipeRating = UserService.GetRecipeRating(userRecipe.Rating + 1);
-                        UserRecipeDao.Save(userRecipe);
                     }
+                    UserRecipeDao.Save(userRecipe);
                 }
             }
 

@@ -56,8 +56,7 @@ namespace QUARENEX.Views
 
         public void Init()
         {
-            // PlayerPrefs.GetFloat returns 0 for a missing key, so on first run music and sound
-            // both start off.
+            // CheckFirstLaunch writes 1 for both at the first start; a missing key would read 0.
             _musicVolume = PlayerPrefs.GetFloat("music_volume");
             _soundVolume = PlayerPrefs.GetFloat("sound_volume");
 

@@ -472,6 +472,15 @@ namespace UnityEngine
 			}
 		}
 
+		public void SetAsLastSibling()
+		{
+			if (_parent != null)
+			{
+				_parent._children.Remove(this);
+				_parent._children.Add(this);
+			}
+		}
+
 		internal void AttachTo(Transform parent, int index)
 		{
 			Detach();
