@@ -465,20 +465,12 @@ namespace UnityEngine
 
 		public void SetAsFirstSibling()
 		{
-			if (_parent != null)
-			{
-				_parent._children.Remove(this);
-				_parent._children.Insert(0, this);
-			}
+			AttachTo(_parent, 0);
 		}
 
 		public void SetAsLastSibling()
 		{
-			if (_parent != null)
-			{
-				_parent._children.Remove(this);
-				_parent._children.Add(this);
-			}
+			AttachTo(_parent, -1);
 		}
 
 		internal void AttachTo(Transform parent, int index)
