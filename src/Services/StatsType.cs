@@ -73,7 +73,7 @@ namespace QUARENEX.Services
 		public const string EventLevelFinish = "event_level_finish_{0}_{1}";
 
 		public const string FirstOpenStore = "firstopen_store";
-		public const string FirstOpenAchievemnt = "firstopen_achievement";
+		public const string FirstOpenAchievement = "firstopen_achievement";
 		public const string FirstOpenIngredient = "firstopen_ingredient";
 
 		/// <summary>

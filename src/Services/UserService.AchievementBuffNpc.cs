@@ -235,10 +235,10 @@ namespace QUARENEX.Services
 			}
 		}
 
-		public Booster GetBooster(int BoosterId)
+		public Booster GetBooster(int boosterId)
 		{
 			// Returns null when no booster matches.
-			return BoosterList.FirstOrDefault(x => x.BoosterId == BoosterId);
+			return BoosterList.FirstOrDefault(x => x.BoosterId == boosterId);
 		}
 		#endregion
 
@@ -333,11 +333,11 @@ namespace QUARENEX.Services
 			}
 		}
 
-		public Npc GetNpc(int NpcId)
+		public Npc GetNpc(int npcId)
 		{
-			if (NpcDict.ContainsKey(NpcId))
+			if (NpcDict.ContainsKey(npcId))
 			{
-				return NpcDict[NpcId];
+				return NpcDict[npcId];
 			}
 			return null;
 		}
@@ -369,9 +369,9 @@ namespace QUARENEX.Services
 			{
 				foreach (int ingredientGroup in IngredientGroupConfigList.Select(x => x.IngredientGroup).Distinct())
 				{
-					List<IngredientGroupConfig> ingredientGroupConfig = GetIngredientGroupConfigList(ingredientGroup);
+					List<IngredientGroupConfig> ingredientGroupConfigList = GetIngredientGroupConfigList(ingredientGroup);
 					// Skips groups that have any ingredient still locked at level i.
-					if (ingredientGroupConfig.Any(x => GetIngredient(x.IngredientType, 1).UnlockDinerLevel > i))
+					if (ingredientGroupConfigList.Any(x => GetIngredient(x.IngredientType, 1).UnlockDinerLevel > i))
 					{
 						continue;
 					}
@@ -438,38 +438,38 @@ namespace QUARENEX.Services
 				if (GetTag(eventTagPool.TagId).TagType == "Region")
 				{
 					//EventRegionDish
-					foreach (EventChallengeRecipe temp in EventChallengeRecipeList.Where(x => x.ChefChallengeType == "EventRegionDish"))
+					foreach (EventChallengeRecipe eventChallengeRecipe in EventChallengeRecipeList.Where(x => x.ChefChallengeType == "EventRegionDish"))
 					{
-						EventQuest eventQuest = GetEventQuest(temp.EventQuestId);
+						EventQuest eventQuest = GetEventQuest(eventChallengeRecipe.EventQuestId);
 
-						if (!string.IsNullOrEmpty(temp.ToolType) && GetTool(temp.ToolType, 0).UnlockDinerLevel > eventQuest.UnlockDinerLevel)
+						if (!string.IsNullOrEmpty(eventChallengeRecipe.ToolType) && GetTool(eventChallengeRecipe.ToolType, 0).UnlockDinerLevel > eventQuest.UnlockDinerLevel)
 						{
 							Debug.LogWarning("EventQuestId " + eventQuest.EventQuestId + "Tool UnlockDinerLevel > EventQuest UnlockDinerLevel");
 						}
 						// Warns only when the tag is already unlocked at the quest's level and no
 						// user recipe with that tool and tag is unlocked by then.
-						if (!UserRecipeDict.Values.Any(x => x.Recipe.ToolType == temp.ToolType && x.TagList.Any(y => y.TagId == eventTagPool.TagId) && eventQuest.UnlockDinerLevel >= x.Recipe.UnlockDinerLevel)
+						if (!UserRecipeDict.Values.Any(x => x.Recipe.ToolType == eventChallengeRecipe.ToolType && x.TagList.Any(y => y.TagId == eventTagPool.TagId) && eventQuest.UnlockDinerLevel >= x.Recipe.UnlockDinerLevel)
 							&& eventTagPool.UnlockDinerLevel <= eventQuest.UnlockDinerLevel)
 						{
-							Debug.LogWarning("EventQuestId " + eventQuest.EventQuestId + " Slot " + temp.Slot + " " + GetOtherText("TagName", eventTagPool.TagId) + " no EventRegionDish");
+							Debug.LogWarning("EventQuestId " + eventQuest.EventQuestId + " Slot " + eventChallengeRecipe.Slot + " " + GetOtherText("TagName", eventTagPool.TagId) + " no EventRegionDish");
 						}
 					}
 				}
 				else
 				{
 					//EventIngredientDish
-					foreach (EventChallengeRecipe temp in EventChallengeRecipeList.Where(x => x.ChefChallengeType == "EventIngredientDish"))
+					foreach (EventChallengeRecipe eventChallengeRecipe in EventChallengeRecipeList.Where(x => x.ChefChallengeType == "EventIngredientDish"))
 					{
-						EventQuest eventQuest = GetEventQuest(temp.EventQuestId);
-						if (!string.IsNullOrEmpty(temp.ToolType) && GetTool(temp.ToolType, 0).UnlockDinerLevel > eventQuest.UnlockDinerLevel)
+						EventQuest eventQuest = GetEventQuest(eventChallengeRecipe.EventQuestId);
+						if (!string.IsNullOrEmpty(eventChallengeRecipe.ToolType) && GetTool(eventChallengeRecipe.ToolType, 0).UnlockDinerLevel > eventQuest.UnlockDinerLevel)
 						{
 							Debug.LogWarning("EventQuestId " + eventQuest.EventQuestId + "Tool UnlockDinerLevel > EventQuest UnlockDinerLevel");
 						}
 
-						if (!UserRecipeDict.Values.Any(x => x.Recipe.ToolType == temp.ToolType && x.TagList.Any(y => y.TagId == eventTagPool.TagId) && eventQuest.UnlockDinerLevel >= x.Recipe.UnlockDinerLevel)
+						if (!UserRecipeDict.Values.Any(x => x.Recipe.ToolType == eventChallengeRecipe.ToolType && x.TagList.Any(y => y.TagId == eventTagPool.TagId) && eventQuest.UnlockDinerLevel >= x.Recipe.UnlockDinerLevel)
 							&& eventTagPool.UnlockDinerLevel <= eventQuest.UnlockDinerLevel)
 						{
-							Debug.LogWarning("EventQuestId " + eventQuest.EventQuestId + " Slot " + temp.Slot + " " + GetOtherText("TagName", eventTagPool.TagId) + " no EventIngredientDish");
+							Debug.LogWarning("EventQuestId " + eventQuest.EventQuestId + " Slot " + eventChallengeRecipe.Slot + " " + GetOtherText("TagName", eventTagPool.TagId) + " no EventIngredientDish");
 						}
 					}
 				}
@@ -484,14 +484,14 @@ namespace QUARENEX.Services
 			foreach (EventPackConfig eventPack in EventPackConfigList)
 			{
 				StoreProduct storeProduct = GetStoreProduct(eventPack.StoreProductId);
-				List<Reward> product = GetRewardList(storeProduct.RewardGroup);
+				List<Reward> rewardList = GetRewardList(storeProduct.RewardGroup);
 				// An event pack must hold exactly 3 rewards, with at most one bonus item (Tool,
 				// Customization or Buff).
-				if (product.Count != 3)
+				if (rewardList.Count != 3)
 				{
 					Debug.LogWarning("Event Pack " + storeProduct.StoreProductId + " RewardGroup " + storeProduct.RewardGroup + " wrong reward count");
 				}
-				if (product.Count(x => x.RewardType == "Tool" || x.RewardType == "Customization" || x.RewardType == "Buff") > 1)
+				if (rewardList.Count(x => x.RewardType == "Tool" || x.RewardType == "Customization" || x.RewardType == "Buff") > 1)
 				{
 					Debug.LogWarning("Event Pack " + storeProduct.StoreProductId + " RewardGroup " + storeProduct.RewardGroup + " more than 1 bonus item");
 				}
@@ -506,25 +506,25 @@ namespace QUARENEX.Services
 			foreach (StarterPackConfig starterPack in StarterPackConfigDict.Values)
 			{
 				StoreProduct storeProduct = GetStoreProduct(starterPack.StoreProductId);
-				List<Reward> product = GetRewardList(storeProduct.RewardGroup);
+				List<Reward> rewardList = GetRewardList(storeProduct.RewardGroup);
 				// 5 rewards need exactly 2 bonus items, and 4 rewards need exactly 1.
-				if (product.Count == 5)
+				if (rewardList.Count == 5)
 				{
-					if (product.Count(x => x.RewardType == "Tool" || x.RewardType == "Customization" || x.RewardType == "Buff") != 2)
+					if (rewardList.Count(x => x.RewardType == "Tool" || x.RewardType == "Customization" || x.RewardType == "Buff") != 2)
 					{
 						Debug.LogWarning("Starter Pack " + storeProduct.StoreProductId + " RewardGroup " + storeProduct.RewardGroup + " wrong reward count");
 						continue;
 					}
 				}
-				if (product.Count == 4)
+				if (rewardList.Count == 4)
 				{
-					if (product.Count(x => x.RewardType == "Tool" || x.RewardType == "Customization" || x.RewardType == "Buff") != 1)
+					if (rewardList.Count(x => x.RewardType == "Tool" || x.RewardType == "Customization" || x.RewardType == "Buff") != 1)
 					{
 						Debug.LogWarning("Starter Pack " + storeProduct.StoreProductId + " RewardGroup " + storeProduct.RewardGroup + " wrong reward count");
 						continue;
 					}
 				}
-				if (product.Count != 4 && product.Count != 5)
+				if (rewardList.Count != 4 && rewardList.Count != 5)
 				{
 					Debug.LogWarning("Starter Pack " + storeProduct.StoreProductId + " RewardGroup " + storeProduct.RewardGroup + " wrong reward count");
 				}

@@ -75,10 +75,10 @@ namespace QUARENEX.Services
 				if (_UserCookSpotList == null)
 				{
 					_UserCookSpotList = UserCookSpotDao.GetAll().ToList();
-					foreach(UserCookSpot UserCookSpot in _UserCookSpotList)
+					foreach(UserCookSpot userCookSpot in _UserCookSpotList)
 					{
-						UserCookSpot.CookSpot = GetCookSpot(UserCookSpot.Spot);
-						UserCookSpot.Tool = UserCookSpot.ToolId > 0 ? GetTool(UserCookSpot.ToolId) : null;
+						userCookSpot.CookSpot = GetCookSpot(userCookSpot.Spot);
+						userCookSpot.Tool = userCookSpot.ToolId > 0 ? GetTool(userCookSpot.ToolId) : null;
 					}
 				}
 				return _UserCookSpotList;
@@ -643,9 +643,9 @@ namespace QUARENEX.Services
 		{
 			return UserIngredientList.FirstOrDefault(x => x.IngredientId == ingredientId);
 		}
-		public UserIngredient GetUserIngredient(string ingredientType, int rating)
+		public UserIngredient GetUserIngredient(string ingredientType, int rarity)
 		{
-			return UserIngredientList.FirstOrDefault(x => x.Ingredient.IngredientType == ingredientType && x.Ingredient.Rarity == rating);
+			return UserIngredientList.FirstOrDefault(x => x.Ingredient.IngredientType == ingredientType && x.Ingredient.Rarity == rarity);
 		}
 		public bool CanEarnIngredient()
 		{

@@ -47,12 +47,12 @@ namespace QUARENEX.Services
 
             // Only tag groups with at least RecipeCount unlocked recipes qualify. This leaves
             // enough recipes that share a tag group to fill every question.
-            var g = UserRecipeDict.Values.Where(x => x.IsUnlocked).GroupBy(x => x.Recipe.TagGroup).Where(group => group.Count() >= foodQuizQuestionData.FoodQuizConfig.RecipeCount).SelectMany(x => x).ToList();
-            if (g.Count > 0)
+            var eligibleRecipeList = UserRecipeDict.Values.Where(x => x.IsUnlocked).GroupBy(x => x.Recipe.TagGroup).Where(group => group.Count() >= foodQuizQuestionData.FoodQuizConfig.RecipeCount).SelectMany(x => x).ToList();
+            if (eligibleRecipeList.Count > 0)
             {
                 // Takes a random recipe from those groups and two of its tags at random. OrderBy
                 // on a random key is used as a shuffle throughout.
-                foodQuizQuestionData.TagList = g.OrderBy(x => Melsatra.SecureRandom.value).First().TagList.OrderBy(x => Melsatra.SecureRandom.value).Take(2).ToList();
+                foodQuizQuestionData.TagList = eligibleRecipeList.OrderBy(x => Melsatra.SecureRandom.value).First().TagList.OrderBy(x => Melsatra.SecureRandom.value).Take(2).ToList();
 
                 var count = foodQuizQuestionData.FoodQuizConfig.RecipeCount;
 
@@ -618,9 +618,9 @@ namespace QUARENEX.Services
             // shiny, magic-powder and tag challenges, so a dish fills the most specific slot it
             // fits. Types not listed get 0; they sort last and have no matching case below, so
             // they are never completed here.
-            int GetEventChallengeTypeCheckOrder(EventChallengeRecipe eventChallengRecipe)
+            int GetEventChallengeTypeCheckOrder(EventChallengeRecipe eventChallengeRecipe)
             {
-                switch (eventChallengRecipe.ChefChallengeType)
+                switch (eventChallengeRecipe.ChefChallengeType)
                 {
                     case "EventDish": return 12;
                     case "EventPoolDish": return 11;

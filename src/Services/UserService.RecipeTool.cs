@@ -984,11 +984,11 @@ namespace QUARENEX.Services
             // Spots are ordered by the unlock level of the first tool of their type; a spot type
             // with no tool throws here. Event recipes and recipes above the current diner level
             // are ignored.
-            foreach (var userToolSpotDummy in UserToolSpotList.OrderBy(x => GetTool(x.ToolType, 0).UnlockDinerLevel))
+            foreach (var userToolSpot in UserToolSpotList.OrderBy(x => GetTool(x.ToolType, 0).UnlockDinerLevel))
             {
-                if (RecipeDict.Values.Any(x => x.ToolType == userToolSpotDummy.ToolType && x.IngredientGroup == ingredientGroup && x.UnlockDinerLevel <= UserData.DinerLevel && x.EventId == 0))
+                if (RecipeDict.Values.Any(x => x.ToolType == userToolSpot.ToolType && x.IngredientGroup == ingredientGroup && x.UnlockDinerLevel <= UserData.DinerLevel && x.EventId == 0))
                 {
-                    userToolSpotList.Add(userToolSpotDummy);
+                    userToolSpotList.Add(userToolSpot);
                 }
             }
             return userToolSpotList;

@@ -141,11 +141,11 @@ namespace QUARENEX.Services
 				}
 				else
 				{
-					int energyRecoverTiem = GetShopGachaEnergyRefreshTime(userShopGacha.ShopGachaId);
+					int energyRecoverTime = GetShopGachaEnergyRefreshTime(userShopGacha.ShopGachaId);
 					// Whole periods past zero, plus one for the countdown that just ran out. With
 					// a period of 600 and remainTime -1300, that is 2 + 1 = 3 points, and the next
 					// point comes in 600 - 100 = 500 seconds.
-					int accumulatedEnergyPoint = (int)Math.Abs(remainTime) / energyRecoverTiem;
+					int accumulatedEnergyPoint = Math.Abs(remainTime) / energyRecoverTime;
 
 					accumulatedEnergyPoint++;
 					// Energy is capped at MaxEnergy. Once full, the timer resets to a whole
@@ -153,12 +153,12 @@ namespace QUARENEX.Services
 					if (userShopGacha.Energy + accumulatedEnergyPoint >= userShopGacha.MaxEnergy)
 					{
 						userShopGacha.Energy = userShopGacha.MaxEnergy;
-						userShopGacha.EnergyRefreshRemainTime = energyRecoverTiem;
+						userShopGacha.EnergyRefreshRemainTime = energyRecoverTime;
 					}
 					else
 					{
 						userShopGacha.Energy += accumulatedEnergyPoint;
-                        userShopGacha.EnergyRefreshRemainTime = energyRecoverTiem - (-remainTime) % energyRecoverTiem;
+                        userShopGacha.EnergyRefreshRemainTime = energyRecoverTime - (-remainTime) % energyRecoverTime;
 
                     }					
 				}

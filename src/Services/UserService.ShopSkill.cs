@@ -377,16 +377,16 @@ namespace QUARENEX.Services
 		{
 			get
 			{
-				if (_UserSlotList == null)
+				if (_UserShopSlotList == null)
 				{
-					_UserSlotList = UserShopSlotDao.GetAll().ToList();
-					foreach (var userShopSlot in _UserSlotList)
+					_UserShopSlotList = UserShopSlotDao.GetAll().ToList();
+					foreach (var userShopSlot in _UserShopSlotList)
 					{
 						userShopSlot.ShopBuyConfig = userShopSlot.ShopBuyConfigId > 0 ? GetShopBuyConfig(userShopSlot.ShopBuyConfigId) : null;
 						userShopSlot.ShopSlot = GetShopSlot(userShopSlot.Slot);
 					}
 				}
-				return _UserSlotList;
+				return _UserShopSlotList;
 			}
 		}
 

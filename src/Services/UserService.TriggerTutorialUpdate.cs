@@ -415,18 +415,18 @@ namespace QUARENEX.Services
                 // first gets an empty prerequisite, which CheckStartTutorial treats as none.
                 // Existing rows keep their stored prerequisite.
                 var tutorialName = fieldInfo.GetValue(this).ToString();
-                var userTutoria = GetUserTutorial(tutorialName);
-                if (userTutoria == null)
+                var userTutorial = GetUserTutorial(tutorialName);
+                if (userTutorial == null)
                 {
-                    userTutoria = new UserTutorial
+                    userTutorial = new UserTutorial
                     {
                         TutorialName = tutorialName,
                         RequireTutorialName = requireTutorialName,
                         ActionType = "None",
                         Recorded = false
                     };
-                    UserTutorialDao.Create(userTutoria);
-                    UserTutorialDict.Add(tutorialName, userTutoria);
+                    UserTutorialDao.Create(userTutorial);
+                    UserTutorialDict.Add(tutorialName, userTutorial);
                 }
 
                 requireTutorialName = tutorialName;

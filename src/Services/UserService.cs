@@ -62,7 +62,7 @@ namespace QUARENEX.Services
                     // Entries to drop are gathered here and removed after the loop, because
                     // removing from a List<T> while a foreach runs over it throws
                     // InvalidOperationException.
-                    var ua = new List<UserAchievement>();
+                    var removeList = new List<UserAchievement>();
                     foreach (var item in _UserAchievementList)
                     {
                         // Asks for the next level, Level + 1. Because GetAchievement falls back
@@ -72,14 +72,14 @@ namespace QUARENEX.Services
                         // An entry is dropped only when its type has neither the next level nor
                         // its current level defined.
                         if (item.Achievement == null)
-                            ua.Add(item);
+                            removeList.Add(item);
                     }
 
                     // This is logged on every first load, even when nothing is removed.
-                    Debug.LogWarning("!!!!!!! achievement remove count: " + ua.Count);
-                    if (ua.Count > 0)
+                    Debug.LogWarning("!!!!!!! achievement remove count: " + removeList.Count);
+                    if (removeList.Count > 0)
                     {
-                        foreach (var item in ua)
+                        foreach (var item in removeList)
                         {
                             // This only removes the entry from the cached list; nothing in this
                             // getter writes back to UserAchievementDao.
@@ -237,7 +237,7 @@ namespace QUARENEX.Services
         public float RefreshTimeBuff;
         List<ShopBuyConfig> _ShopBuyConfigList;
         List<ShopSlot> _ShopSlotList;
-        List<UserShopSlot> _UserSlotList;
+        List<UserShopSlot> _UserShopSlotList;
         Dictionary<int, PlayerSkill> _PlayerSkillDict;
         List<PlayerSkillLevel> _PlayerSkillLevelList;
 
