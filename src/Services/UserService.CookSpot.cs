@@ -239,7 +239,7 @@ namespace QUARENEX.Services
 				{
 					Debug.Log("unique recipe count: " + uniqueRecipeCount + "/" + initUniqueRecipeCount);
 					userRecipe = UserRecipeDict.Values.Where(x => !x.IsUnlocked && x.Recipe.IngredientGroup == ingredientGroup && x.Recipe.ToolType == userTool.Tool.ToolType && x.Recipe.UnlockDinerLevel <= UserData.DinerLevel && x.Recipe.EventId == 0)
-						.OrderBy(x => SecureRandom.value).FirstOrDefault() ?? null;
+						.OrderBy(x => SecureRandom.value).FirstOrDefault();
 				}
 				if (userRecipe == null)
 				{
@@ -323,7 +323,7 @@ namespace QUARENEX.Services
 					{
 						// A positive buff always adds at least 1. With fvGain 5 and fvBuff 0.1,
 						// the product 0.5 truncates to 0, so the gain becomes 6 rather than 5.
-						fvGain += Math.Max(1, (int)((float)fvGain * fvBuff));
+						fvGain += Math.Max(1, (int)(fvGain * fvBuff));
 					}
 				
 					gachaRecipeData.FromFV = userRecipe.FV;

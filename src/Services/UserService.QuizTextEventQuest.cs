@@ -149,8 +149,7 @@ namespace QUARENEX.Services
             }
             else
             {
-                var language = PlayerPrefs.GetString("language");
-                SetLanguage(language);
+                SetLanguage(PlayerPrefs.GetString("language"));
             }
         }
         

@@ -719,8 +719,7 @@ namespace QUARENEX.Services
 
         public void ServeUserRecipe(UserRecipe userRecipe, bool shiny)
         {
-            var serveCoin = GetRecipeServeCoin(userRecipe.RecipeId, shiny);
-            EarnCoin(serveCoin);
+            EarnCoin(GetRecipeServeCoin(userRecipe.RecipeId, shiny));
         }
 
         public int GetEnvironmentBonus(UserRecipe userRecipe)

@@ -714,8 +714,7 @@ namespace QUARENEX.Services {
         // A null or empty list leaves state unchanged. When there are several events, only the
         // first is applied.
         if (eventList != null && eventList.Count > 0) {
-          var eventInfo = eventList[0];
-          OnServerEventUpdated(eventInfo); 
+          OnServerEventUpdated(eventList[0]); 
         }
       }, true);
     }

@@ -91,7 +91,7 @@ namespace QUARENEX.Views
 			{
 				ProgressText.text = Converters.ShortenNumberText(UserAchievement.Amount) + "/" + Converters.ShortenNumberText(UserAchievement.Achievement.Amount);
 				// For example, 250 of 1000 gives a fill of 0.25.
-				Progress.fillAmount = (float)UserAchievement.Amount / (float)UserAchievement.Achievement.Amount;
+				Progress.fillAmount = (float)UserAchievement.Amount / UserAchievement.Achievement.Amount;
 			}
 		}
 
@@ -99,8 +99,7 @@ namespace QUARENEX.Views
 		{
 			//Update container elements
 
-			var isBtnActive = UserService.CanCollectUserAchievementReward(UserAchievement);
-			CollectButton.gameObject.SetActive(isBtnActive);
+			CollectButton.gameObject.SetActive(UserService.CanCollectUserAchievementReward(UserAchievement));
 
 			// The reward row shows below the final level, and the max marker shows at the final
 			// level.
