@@ -319,7 +319,7 @@ namespace QUARENEX.Services
 			}
 		}
 		#endregion//UserBuff
-		#region NpcPNpc
+		#region Npc
 		[Preload]
 		public Dictionary<int, Npc> NpcDict
 		{

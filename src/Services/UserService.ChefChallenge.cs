@@ -391,7 +391,7 @@ namespace QUARENEX.Services
 
 		public void InitUserChefChallengeRecipe() {
 			bool added = false;
-			for (int i = 1; i <= 9; i++) {
+			for (int i = 1; i <= CHEF_CHALLENGE_RECIPE_COUNT; i++) {
 				var userChefChallengeRecipe = GetUserChefChallengeRecipe (i);
 				if (userChefChallengeRecipe == null) {
 					userChefChallengeRecipe = new UserChefChallengeRecipe () {
@@ -432,7 +432,7 @@ namespace QUARENEX.Services
 		/// slots get a recipe again.
 		/// </summary>
 		public void UpdateChefChallengeRecipeList(int dinerLevel,bool reset = true){
-			for (int i = 1; i <= 9; i++) {
+			for (int i = 1; i <= CHEF_CHALLENGE_RECIPE_COUNT; i++) {
 				var userChefChallengeRecipe = GetUserChefChallengeRecipe (i);
 				var chefChallengeRecipe = GetChefChallengeRecipe (dinerLevel, i);
 				if (chefChallengeRecipe != null) {
